@@ -19,9 +19,9 @@ namespace DAL
             List<Music> l = new List<Music>();
             l.AddRange(new Migu().Search(word, page, num / 7));
             l.AddRange(new Lingdu().Search(word, page, num / 7));
-            l.AddRange(new FiveNdProvider().Search(word, page, num / 7));
+            l.AddRange(new _5nd().Search(word, page, num / 7));
             l.AddRange(new Yinyueke().Search(word, page, num / 7));
-            l.AddRange(new NineKuProvider().Search(word, page, num / 7));
+            l.AddRange(new _9ku().Search(word, page, num / 7));
             l.AddRange(new Tingwa().Search(word, page, num / 7));
             l.AddRange(new Beiwa().Search(word, page, num / 7));
 

@@ -4,7 +4,7 @@ using System.Text;
 using Model;
 namespace DAL
 {
-    public class FiveNdProvider : IDAL.IMusic
+    public class _5nd : IDAL.IMusic
     {
         public bool GetData(Music m)
         {

@@ -4,7 +4,7 @@ using Helper;
 using Model;
 namespace DAL
 {
-    public class OneTingProvider : IDAL.IMusic
+    public class _1Ting : IDAL.IMusic
     {
         public List<Music> Search(string word,int page,int num)
         {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Model;
 namespace DAL
 {
-    public class Flash127Provider : IDAL.IMusic
+    public class _127 : IDAL.IMusic
     {
         /// <summary>
         /// The page argument fills the path and num is passed to Format but has no placeholder, so

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace DAL
 {
-    public class UiuMusic : IMusic
+    public class UUBZW : IMusic
     {
         public List<Music> Search(string word, int page, int num)
         {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Model;
 namespace DAL
 {
-    public class NineKuProvider : IDAL.IMusic
+    public class _9ku : IDAL.IMusic
     {
         public List<Music> Search(string word,int page,int num)
         {

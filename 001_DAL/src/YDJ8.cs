@@ -5,7 +5,7 @@ using IDAL;
 
 namespace DAL
 {
-    public class Ydj8Music : IMusic
+    public class YDJ8 : IMusic
     {
         public List<Music> Search(string word, int page, int num)
         {
