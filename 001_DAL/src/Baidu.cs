@@ -15,9 +15,9 @@ namespace DAL
         {
             List<Music> musiclist = new List<Music>(); 
             string HtmlText = HttpHelper.Get(string.Format("http://guozhivip.com/yinyue/api.php?callback=jQuery11130182920795747622_1585018563804&types=search&count={0}&source=baidu&pages={1}&name={2}", num, page, word), false);
-            // Each record is taken from an opening {" up to the next }, so the last record in the
-            // array, which ends in } without a trailing comma, is not captured.
-            string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "{\"", "},");
+            // Each record is taken from an opening {" up to the next }, the last one in the array
+            // included.
+            string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "{\"", "}");
             foreach(string mtext in mtextlist)
             {
                 Music music = new Music();

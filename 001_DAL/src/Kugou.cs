@@ -14,8 +14,8 @@ namespace DAL
         {
             List<Music> musiclist = new List<Music>();
             string HtmlText = HttpHelper.Get(string.Format("https://yinle.rzzkk520.cn/api.php?callback=jQuery11130182920795747622_1585018563804&types=search&count={0}&source=kugou&pages={1}&name={2}", num, page, word), false);
-            // Records run from {" to }, so the final record in the array is not captured.
-            string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "{\"", "},");
+            // Records run from {" to }, the last one in the array included.
+            string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "{\"", "}");
             foreach (string mtext in mtextlist)
             {
                 Music music = new Music();

@@ -16,9 +16,8 @@ namespace DAL
             List<Music> l = new List<Music>();
             string url = String.Format("https://player-api.example/api.php?callback=jQuery11130182920795747622_1585018563804&types=search&count={0}&source=tencent&pages={1}&name={2}",num,page,word);
             string html = Helper.HttpHelper.Get(url);
-            // The response is split into rough chunks at every "{" to "}," pair. An object that is
-            // last in its array has no trailing comma and may be missed.
-            string[] songs = Helper.CommonHelper.GetMiddleTextMultiple(html, "{\"", "},");
+            // The response is split into rough chunks at every "{" to "}" pair, one for each song.
+            string[] songs = Helper.CommonHelper.GetMiddleTextMultiple(html, "{\"", "}");
             foreach (var item in songs)
             {
                 Music m = new Music();
