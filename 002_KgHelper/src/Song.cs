@@ -362,13 +362,13 @@ namespace KgHelper
                 {
                     Directory.CreateDirectory(dir);
                 }
-                String fileFullPath = String.Format("{0}\\{1}", dir, fileName);
+                String fileFullPath = Path.Combine(dir, fileName);
                 if (File.Exists(fileFullPath))//修复同名文件被覆盖的情况
                 {
                     // The publish time is formatted without colons so it stays legal in a file
                     // name. Only one renamed attempt is made.
                     fileName = Program.StampToTime(Time).ToString("yyyy-MM-dd HHmmss") + fileName;
-                    fileFullPath = String.Format("{0}\\{1}", dir, fileName);
+                    fileFullPath = Path.Combine(dir, fileName);
                 }
                 Program.Down(fileFullPath, DownUrl);//下载到用户运行目录
 
@@ -391,14 +391,14 @@ namespace KgHelper
         private static string SingerDirectory(string singerName)
         {
             string folderName = singerName == null ? null : Program.RemoveInvalidFile(singerName);
-            string dir = String.Format("{0}\\{1}", Environment.CurrentDirectory, folderName);
+            string dir = Path.Combine(Environment.CurrentDirectory, folderName ?? "");
             // Both paths are resolved and compared case-insensitively, and the folder must be the
             // run directory itself or lie under it. A null name resolves to the run directory
             // itself and is accepted.
-            string baseDir = Path.GetFullPath(Environment.CurrentDirectory).TrimEnd('\\');
-            string fullDir = Path.GetFullPath(dir).TrimEnd('\\');
+            string baseDir = Path.GetFullPath(Environment.CurrentDirectory).TrimEnd(Path.DirectorySeparatorChar);
+            string fullDir = Path.GetFullPath(dir).TrimEnd(Path.DirectorySeparatorChar);
             if (!fullDir.Equals(baseDir, StringComparison.OrdinalIgnoreCase)
-                && !fullDir.StartsWith(baseDir + "\\", StringComparison.OrdinalIgnoreCase))
+                && !fullDir.StartsWith(baseDir + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
             {
                 throw new IOException(String.Format("歌手目录不在运行目录内:{0}", singerName));
             }

@@ -35,6 +35,8 @@ namespace Stubs.Web
         public int Time { get; set; }
         public bool Mv { get; set; }
         public int PlayNum { get; set; }
+        /// <summary>The play page carries no playurl, so only the play-url endpoint gives it.</summary>
+        public bool NoPlayUrl { get; set; }
         public string[] Lyric { get; set; }
     }
 
