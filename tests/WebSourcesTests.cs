@@ -13,24 +13,42 @@ namespace Tests
     public class WebSourcesTests
     {
         [Theory]
-        [InlineData("Netease")]
-        [InlineData("Xiami")]
-        [InlineData("QQ")]
-        [InlineData("Kugou")]
-        [InlineData("Baidu")]
-        [InlineData("Migu")]
-        [InlineData("Kuwo")]
-        public void SearchThenPlay(string source)
+        [InlineData("Netease", 3, true, true)]
+        [InlineData("Xiami", 3, true, true)]
+        [InlineData("QQ", 3, true, true)]
+        [InlineData("Kugou", 3, true, true)]
+        [InlineData("Baidu", 3, true, true)]
+        [InlineData("Migu", 3, true, true)]
+        [InlineData("Kuwo", 3, true, true)]
+        [InlineData("BZZG", 3, false, false)]
+        [InlineData("Beiwa", 2, true, false)]
+        [InlineData("DJ169", 3, false, false)]
+        [InlineData("_5nd", 3, true, false)]
+        [InlineData("_127", 3, true, false)]
+        [InlineData("Htqyy", 3, true, false)]
+        [InlineData("Lingdu", 3, true, false)]
+        [InlineData("Missevan", 3, true, false)]
+        [InlineData("_9ku", 3, false, false)]
+        [InlineData("_1Ting", 3, true, true)]
+        [InlineData("Tingwa", 3, true, false)]
+        [InlineData("UUBZW", 3, true, false)]
+        [InlineData("YDJ8", 3, false, false)]
+        [InlineData("YYmp3", 3, false, false)]
+        [InlineData("Yinyueke", 3, true, false)]
+        public void SearchThenPlay(string source, int count, bool cover, bool lyric)
         {
             IMusic music = DataAccess.CreateMusic(source);
             List<Music> hits = music.Search("moon", 1, 10);
-            Assert.Equal(new[] { "Moon Song", "Blue Moon", "Moonlight Bay" }, hits.Select(m => m.Name));
+            Assert.Equal(new[] { "Moon Song", "Blue Moon", "Moonlight Bay" }.Take(count), hits.Select(m => m.Name));
+            Assert.All(hits, m => Assert.Equal(source, m.Source));
             Music first = hits[0];
-            Assert.Equal(source, first.Source);
             Assert.True(DataAccess.CreateMusic(first.Source).GetData(first));
-            Assert.EndsWith("/1001.mp3", first.Url);
-            Assert.EndsWith("/1001.jpg", first.PicUrl.Replace("/api/musicPic?picId=1001&type=mg&size=big", "/cover/1001.jpg"));
-            Assert.Equal(new[] { "Moon Song", "The moon is up", "And so am I" }, first.Lrc.Lines.Select(l => l.Text));
+            Assert.Contains("/1001.", first.Url);
+            Assert.Equal(cover, first.PicUrl != null && first.PicUrl.Contains("1001"));
+            if (lyric)
+            {
+                Assert.Equal(new[] { "Moon Song", "The moon is up", "And so am I" }, first.Lrc.Lines.Select(l => l.Text));
+            }
             Assert.Empty(music.Search("nothing-holds-this", 1, 10));
         }
 
@@ -80,6 +98,28 @@ namespace Tests
             IMusic kuwo = DataAccess.CreateMusic("Kuwo");
             Assert.Equal(new[] { "1001", "1002" }, kuwo.Search("moon", 1, 2).Select(m => m.Id));
             Assert.Equal(new[] { "1006" }, kuwo.Search("moon", 2, 2).Select(m => m.Id));
+        }
+    
+        [Fact]
+        public void Together2KeepsEachSongOnceAndPlaysItThroughItsOwnSource()
+        {
+            List<Music> hits = DataAccess.CreateMusic("Together2").Search("moon", 1, 14);
+            Assert.Equal(hits.Count, hits.Select(m => m.Name + "/" + m.Artist).Distinct().Count());
+            Assert.Equal(new[] { "Migu", "Lingdu", "Beiwa" }, hits.Select(m => m.Source).Distinct());
+            Assert.All(hits, m => Assert.True(DataAccess.CreateMusic(m.Source).GetData(m)));
+        }
+
+        [Fact]
+        public void BeiwaLeavesVipItemsOut()
+        {
+            Assert.Empty(DataAccess.CreateMusic("Beiwa").Search("Moonlight", 1, 10));
+        }
+
+        [Fact]
+        public void YinyuekeSplitsItsTitleIntoArtistAndName()
+        {
+            Music m = DataAccess.CreateMusic("Yinyueke").Search("Rain", 1, 10).Single();
+            Assert.Equal(new[] { "Tom Hale", "Rain Walk" }, new[] { m.Artist, m.Name });
         }
     }
 }

@@ -17,10 +17,10 @@ namespace DAL
             foreach (string line in lines)
             {
                 Music m = new Music();
-                // The checkbox value carries the id, and the text after it reads "artist - name";
-                // the three patterns split that one fragment.
+                // The checkbox value carries the id, and the text after it reads "artist - name"
+                // up to the next tag; the three patterns split that one fragment.
                 m.Id = Helper.CommonHelper.Extract("class=\"check\" value=\"(.*?)\"> .*? - .*?", line);
-                m.Name = Helper.CommonHelper.Extract("class=\"check\" value=\".*?\"> .*? - (.*?)", line);
+                m.Name = Helper.CommonHelper.Extract("class=\"check\" value=\".*?\"> .*? - (.*?)<", line);
                 // Album and picture id use an empty pattern, so their values depend only on how
                 // Extract treats an empty expression.
                 m.Album = Helper.CommonHelper.Extract("", line);

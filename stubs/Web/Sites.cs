@@ -23,7 +23,7 @@ namespace Stubs.Web
             {
                 return c.Knows(stem) ? new Reply(200, "audio/mpeg", Encoding.ASCII.GetBytes("stand-in media " + stem)) : NotFound();
             }
-            if (path.StartsWith("/cover/"))
+            if (path.StartsWith("/cover/") || path.StartsWith("/images/"))
             {
                 return c.Knows(stem) ? new Reply(200, "image/jpeg", Encoding.ASCII.GetBytes("stand-in cover " + stem)) : NotFound();
             }

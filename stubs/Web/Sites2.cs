@@ -29,7 +29,7 @@ namespace Stubs.Web
                     }
                     break;
             }
-            return NotFound();
+            return Scraped(u, q, c);
         }
 
         /// <summary>
