@@ -30,11 +30,6 @@ namespace Model
             return HashCode.Combine(Name, Artist);
         }
 
-        public override string ToString()
-        {
-            return string.Format("{0} - {1}", Artist, Name);
-        }
-
         /// <summary>
         /// One Music for each row with the columns Id, Name, Artist, Album and Source.
         /// </summary>
