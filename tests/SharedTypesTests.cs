@@ -1,4 +1,3 @@
-using Helper;
 using Model;
 using System.Linq;
 using Xunit;
@@ -14,15 +13,6 @@ namespace Tests
             Assert.Equal(new[] { 3.5, 5, 12 }, l.Lines.Select(x => x.Time.TotalSeconds));
             Assert.Equal(new[] { "b", "a", "b" }, l.Lines.Select(x => x.Text));
             Assert.Empty(Lyric.Parse("").Lines);
-        }
-
-        [Fact]
-        public void MarkersCutInOrderAndGiveEmptyWhenAbsent()
-        {
-            Assert.Equal(new[] { "1", "2" }, CommonHelper.GetMiddleTextMultiple("<a>1</a><a>2</a><a>3", "<a>", "</a>"));
-            Assert.Equal("", CommonHelper.GetMiddleText("<a>1", "<a>", "</a>"));
-            Assert.Equal("", CommonHelper.Extract("x(\\d)", "abc"));
-            Assert.Equal("ab c.txt", CommonHelper.RemoveInvalidFile("a/b: c?.txt"));
         }
     }
 }

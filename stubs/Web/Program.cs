@@ -122,7 +122,7 @@ namespace Stubs.Web
         {
             StringBuilder sb = new StringBuilder();
             int b;
-            while (!sb.ToString().EndsWith("\r\n\r\n"))
+            while (sb.Length < 4 || sb.ToString(sb.Length - 4, 4) != "\r\n\r\n")
             {
                 if ((b = s.ReadByte()) < 0)
                 {
