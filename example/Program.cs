@@ -33,7 +33,15 @@ namespace Example
             }
             if (args.Length > 2 && args[1] == "-p")
             {
-                Print(music.SearchCollection(args[2]));
+                try
+                {
+                    Print(music.SearchCollection(args[2]));
+                }
+                catch (Exception e) when (Unsupported(e))
+                {
+                    Console.WriteLine("SearchCollection: " + e.Message);
+                    return 1;
+                }
                 return 0;
             }
             List<Music> hits = music.Search(args.Length > 1 ? args[1] : "", args.Length > 2 ? int.Parse(args[2]) : 1, args.Length > 3 ? int.Parse(args[3]) : 10);
@@ -51,13 +59,19 @@ namespace Example
             {
                 own.GetLrc(first);
             }
-            catch (Exception e) when (e is NotImplementedException || e is NotSupportedException)
+            catch (Exception e) when (Unsupported(e))
             {
                 Console.WriteLine("GetLrc: " + e.Message);
             }
             Console.WriteLine("Lyric:");
             Console.WriteLine(first.Lrc?.ToString() ?? "(none)");
             return 0;
+        }
+
+        /// <summary>How an adapter says that its platform does not take a call.</summary>
+        private static bool Unsupported(Exception e)
+        {
+            return e is NotImplementedException || e is NotSupportedException;
         }
 
         private static void Print(List<Music> list)
