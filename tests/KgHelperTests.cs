@@ -99,17 +99,20 @@ namespace Tests
             Assert.Null(tom.Monit());
             Assert.False(Directory.Exists(Path.Combine(dir, "Tom Hale")));
             SetWork(Tom, "kgB03monitxxxxxx", 1620000000, true);
+            SetWork(Tom, "kgB04monitxxxxxx", 1620000100, true);
             try
             {
                 Song s = tom.Monit();
-                Assert.Equal("kgB03monitxxxxxx", s.Shareid);
+                Assert.Equal("kgB04monitxxxxxx", s.Shareid);
                 Assert.True(File.Exists(Path.Combine(dir, "Tom Hale", "Tom Hale - New Work.m4a")));
-                Assert.Equal("insert into Wesing values('kgB03monitxxxxxx','New Work','Tom Hale')\r\n", File.ReadAllText("song.sql"));
+                Assert.Equal(2, Directory.GetFiles(Path.Combine(dir, "Tom Hale")).Length);
+                Assert.Equal("insert into Wesing values('kgB03monitxxxxxx','New Work','Tom Hale')\r\ninsert into Wesing values('kgB04monitxxxxxx','New Work','Tom Hale')\r\n", File.ReadAllText("song.sql"));
                 Assert.Null(tom.Monit());
             }
             finally
             {
                 SetWork(Tom, "kgB03monitxxxxxx", 0, false);
+                SetWork(Tom, "kgB04monitxxxxxx", 0, false);
             }
         }
 
@@ -153,6 +156,7 @@ namespace Tests
             Song s = new Song("kgB09retryxxxxxx", "Tom Hale", "Late");
             s.Download();
             Assert.Contains(s, Song.exList);
+            Assert.Equal(1, Song.Retry());
             SetWork(Tom, "kgB09retryxxxxxx", 1615000000, true);
             try
             {

@@ -358,35 +358,48 @@ namespace KgHelper
                 String[] ShareID = Program.GetMiddleTextMultiple(Src, "shareid\": \"", "\", \"stralbumid");//ShareID
                 int[] Time = Program.StringArrayToInt(Program.GetMiddleTextMultiple(Src, "time\": ", ", \"title"));
                 MaxTimeStamp = Program.ArrayMax(Time);//最大发布时间戳
-                // Entries are checked in response order. The first one newer than t0 is downloaded
-                // and returned.
+                // Entries are checked in response order, and each one newer than t0 is downloaded.
+                // The first of them is returned for Monit to record; the others' rows are
+                // recorded here.
+                Song result = null;
                 if (Time[0] > t0)
                 {
-                    Song s = new Song(ShareID[0], Name);
-                    s.Download();
-                    return s;
+                    result = new Song(ShareID[0], Name);
+                    result.Download();
                 }
-                if (Time[1] > t0)
+                if (Time.Length > 1 && Time[1] > t0)
                 {
                     Song s = new Song(ShareID[1], Name);
                     s.Download();
-                    return s;
+                    if (result != null)
+                    {
+                        File.AppendAllText("song.sql", s.SQL, Encoding.Default);//记录作品SQL
+                    }
+                    result = result ?? s;
                 }
-                if (Time[2] > t0)
+                if (Time.Length > 2 && Time[2] > t0)
                 {
                     Song s = new Song(ShareID[2], Name);
                     s.Download();
-                    return s;
+                    if (result != null)
+                    {
+                        File.AppendAllText("song.sql", s.SQL, Encoding.Default);//记录作品SQL
+                    }
+                    result = result ?? s;
                 }
-                if (Time[3] > t0)
+                if (Time.Length > 3 && Time[3] > t0)
                 {
                     Song s = new Song(ShareID[3], Name);
                     s.Download();
-                    return s;
+                    if (result != null)
+                    {
+                        File.AppendAllText("song.sql", s.SQL, Encoding.Default);//记录作品SQL
+                    }
+                    result = result ?? s;
                 }
                 // When no entry is newer, a Song for the first shareid is returned without being
                 // downloaded.
-                return new Song(ShareID[0], Name);
+                return result ?? new Song(ShareID[0], Name);
             }
             catch (Exception e)
             {

@@ -372,16 +372,26 @@ namespace KgHelper
                 }
                 Program.Down(fileFullPath, DownUrl);//下载到用户运行目录
 
-                // Song does not override Equals, so only this same instance is removed.
-                exList.Remove(this);//下载完成后移除想要重试的列表
+                // Song does not override Equals, so only this same instance is removed. The list is
+                // shared by the threads of DownloadAsync, so it is locked.
+                lock (exList)
+                {
+                    exList.Remove(this);//下载完成后移除想要重试的列表
+                }
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
                 Program.WriteTxt(e.Message, true);
                 
-                //下载中断,把该歌曲加入重试列表
-                exList.Add(this);
+                //下载中断,把该歌曲加入重试列表,已在列表中(重试时再次失败)则不重复加入
+                lock (exList)
+                {
+                    if (!exList.Contains(this))
+                    {
+                        exList.Add(this);
+                    }
+                }
             }
         }
 
