@@ -26,9 +26,12 @@ namespace Tests
         }
 
         [Fact]
-        public void SharedSecondPageGivesTheThirdAndFourthRows()
+        public void SharedPagesGiveOnlyTheirOwnRows()
         {
-            Assert.Equal(new[] { "3", "4" }, DataAccess.CreateMusic("Shared").Search("moon", 2, 2).Select(m => m.Id));
+            IMusic shared = DataAccess.CreateMusic("Shared");
+            Assert.Equal(new[] { "3", "4" }, shared.Search("moon", 2, 2).Select(m => m.Id));
+            Assert.Equal(new[] { "4" }, shared.Search("moon", 2, 3).Select(m => m.Id));
+            Assert.Empty(shared.Search("moon", 3, 2));
         }
 
         [Fact]

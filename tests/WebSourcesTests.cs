@@ -120,6 +120,8 @@ namespace Tests
         {
             Music m = DataAccess.CreateMusic("Yinyueke").Search("Rain", 1, 10).Single();
             Assert.Equal(new[] { "Tom Hale", "Rain Walk" }, new[] { m.Artist, m.Name });
+            Music untitled = DataAccess.CreateMusic("Yinyueke").Search("Quiet", 1, 10).Single();
+            Assert.Equal(new[] { "", "Quiet Hour" }, new[] { untitled.Artist, untitled.Name });
         }
     }
 }

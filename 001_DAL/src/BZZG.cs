@@ -14,7 +14,7 @@ namespace DAL
         public List<Music> Search(string word, int page, int num)
         {
             List<Music> musiclist = new List<Music>();
-            string HtmlText = HttpHelper.Get(string.Format("http://www.banzouzhongguo.com/index.php/dance/so/key?key={0}&sort=&type=&p={1}", word, page), false);
+            string HtmlText = HttpHelper.Get(string.Format("http://www.banzouzhongguo.com/index.php/dance/so/key?key={0}&sort=&type=&p={1}", Uri.EscapeDataString(word), page), false);
             // Each result row is delimited by the search-number cell and the search-price cell.
             // This depends on the site's table layout.
             string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "<td><div class=\"search-number\">", "<td><div class=\"search-price\">");

@@ -14,7 +14,7 @@ namespace DAL
         public List<Music> Search(string word, int page, int num)
         {
             List<Music> musiclist = new List<Music>(); 
-            string HtmlText = HttpHelper.Get(string.Format("http://guozhivip.com/yinyue/api.php?callback=jQuery11130182920795747622_1585018563804&types=search&count={0}&source=baidu&pages={1}&name={2}", num, page, word), false);
+            string HtmlText = HttpHelper.Get(string.Format("http://guozhivip.com/yinyue/api.php?callback=jQuery11130182920795747622_1585018563804&types=search&count={0}&source=baidu&pages={1}&name={2}", num, page, System.Uri.EscapeDataString(word)), false);
             // Each record is taken from an opening {" up to the next }, the last one in the array
             // included.
             string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "{\"", "}");

@@ -15,7 +15,7 @@ namespace DAL
             List<Music> musiclist = new List<Music>();
             // Backslashes are stripped from the whole response first, so the markers below match
             // unescaped slashes and quotes.
-            string HtmlText = HttpHelper.Get(string.Format("http://www.beva.com/newApi/searchItemList?&callback=jQuery19101301397098509094_1606226312613&name={0}&_=1606226312618", word), false).Replace("\\", "");
+            string HtmlText = HttpHelper.Get(string.Format("http://www.beva.com/newApi/searchItemList?&callback=jQuery19101301397098509094_1606226312613&name={0}&_=1606226312618", System.Uri.EscapeDataString(word)), false).Replace("\\", "");
             string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "{\"i", "\"}");
             foreach (string mtext in mtextlist)
             {

@@ -16,7 +16,7 @@ namespace DAL
             List<Music> musiclist = new List<Music>();
             // Num is passed to Format but has no placeholder, so the page size is fixed by the
             // site.
-            string HtmlText = HttpHelper.Get(string.Format("https://www.dj169.com/search/?key={0}&page={1}.html", word, page,num), false);            
+            string HtmlText = HttpHelper.Get(string.Format("https://www.dj169.com/search/?key={0}&page={1}.html", Uri.EscapeDataString(word), page,num), false);            
             string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "<input type=\"checkbox", "</i></em></li>");
             foreach (string mtext in mtextlist)
             {

@@ -13,17 +13,15 @@ namespace DAL
         public List<Music> Search(string word, int page, int num)
         {
             List<Music> musiclist = new List<Music>();
-            string HtmlText = HttpHelper.Get(string.Format("http://www.htqyy.com/home/search?wd={0}", word), false);
+            string HtmlText = HttpHelper.Get(string.Format("http://www.htqyy.com/home/search?wd={0}", System.Uri.EscapeDataString(word)), false);
             string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "<li class=\"musicItem\">", "加入列表</a>");
             foreach (string mtext in mtextlist)
             {
                 Music music = new Music();
                 music.Id = CommonHelper.GetMiddleText(mtext, "<a href=\"", "\" target=\"play");
-                // The \d matches a single digit only, so artist or album links with multi-digit
-                // ids leave these fields unmatched.
-                music.Artist = CommonHelper.Extract("<a href=\"/artist/\\d\" title=\"(.*?)\" target=\"_blank\">", mtext);
+                music.Artist = CommonHelper.Extract("<a href=\"/artist/\\d+\" title=\"(.*?)\" target=\"_blank\">", mtext);
                 music.Name = CommonHelper.GetMiddleText(mtext, "target=\"play\" title=\"", "\" sid");
-                music.Album = CommonHelper.Extract("<a href=\"/album/\\d\" title=\"(.*?)\" target=\"_blank\">", mtext);
+                music.Album = CommonHelper.Extract("<a href=\"/album/\\d+\" title=\"(.*?)\" target=\"_blank\">", mtext);
                 // PicId holds an itingwa user path segment, not an image id. GetData loads that
                 // user page and reads its first img tag.
                 music.PicId =CommonHelper.GetMiddleText(mtext, "<a href=\"https://www.itingwa.com/u/", "\" >");

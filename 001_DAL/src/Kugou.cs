@@ -13,7 +13,7 @@ namespace DAL
         public List<Music> Search(string word, int page, int num)
         {
             List<Music> musiclist = new List<Music>();
-            string HtmlText = HttpHelper.Get(string.Format("https://yinle.rzzkk520.cn/api.php?callback=jQuery11130182920795747622_1585018563804&types=search&count={0}&source=kugou&pages={1}&name={2}", num, page, word), false);
+            string HtmlText = HttpHelper.Get(string.Format("https://yinle.rzzkk520.cn/api.php?callback=jQuery11130182920795747622_1585018563804&types=search&count={0}&source=kugou&pages={1}&name={2}", num, page, System.Uri.EscapeDataString(word)), false);
             // Records run from {" to }, the last one in the array included.
             string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "{\"", "}");
             foreach (string mtext in mtextlist)

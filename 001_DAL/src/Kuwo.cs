@@ -15,7 +15,7 @@ namespace DAL
             List<Music> musiclist = new List<Music>();
             // The API counts pages from zero, so the one-based page is lowered by one. For
             // example, page 1 is sent as pn=0.
-            string HtmlText = HttpHelper.Get(string.Format("http://search.kuwo.cn/r.s?client=kt&all={0}&pn={1}&rn={2}&ft=music&plat=pc&cluster=1&result=json&rformat=json&ver=mbox&show_copyright_off=1&vipver=MUSIC_8.1.2.0_W4&encoding=utf8", word, page - 1, num), false);
+            string HtmlText = HttpHelper.Get(string.Format("http://search.kuwo.cn/r.s?client=kt&all={0}&pn={1}&rn={2}&ft=music&plat=pc&cluster=1&result=json&rformat=json&ver=mbox&show_copyright_off=1&vipver=MUSIC_8.1.2.0_W4&encoding=utf8", System.Uri.EscapeDataString(word), page - 1, num), false);
             // This response uses single-quoted keys, so the markers use ' rather than ".
             string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "{'AA", "tpay");
             foreach (string mtext in mtextlist)

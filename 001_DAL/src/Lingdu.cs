@@ -14,7 +14,7 @@ namespace DAL
         {
             List<Music> musiclist = new List<Music>();
             // Num is supplied but has no placeholder, so it is never sent to the site.
-            string HtmlText = HttpHelper.Get(string.Format("http://www.0dutv.com/include/search.php?ac=play&key={0}&pages={1}", word, page, num),false);
+            string HtmlText = HttpHelper.Get(string.Format("http://www.0dutv.com/include/search.php?ac=play&key={0}&pages={1}", Uri.EscapeDataString(word), page, num),false);
             string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "<li class=\"", "</span></li>");
             foreach (string mtext in mtextlist)
             {

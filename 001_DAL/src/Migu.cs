@@ -13,7 +13,7 @@ namespace DAL
         public List<Music> Search(string word, int page, int num)
         {
             List<Music> musiclist = new List<Music>();
-            string HtmlText = HttpHelper.Get(string.Format("https://myhkw.cn/api/web?callback=jQuery111302529165284412005_1606220690477&types=search&count={0}&source=migu&pages={1}&name={2}&_=1606220690483", num, page, word), false);
+            string HtmlText = HttpHelper.Get(string.Format("https://myhkw.cn/api/web?callback=jQuery111302529165284412005_1606220690477&types=search&count={0}&source=migu&pages={1}&name={2}&_=1606220690483", num, page, System.Uri.EscapeDataString(word)), false);
             string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "{\"", "}");
             foreach(string mtext in mtextlist)
             {

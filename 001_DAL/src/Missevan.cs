@@ -14,7 +14,7 @@ namespace DAL
         public List<Music> Search(string word, int page, int num)
         {
             List<Music> musiclist = new List<Music>();
-            string HtmlText = HttpHelper.Get(string.Format("https://www.missevan.com/sound/getsearch?s={0}&p={1}&type=3&page_size={2}&cid=48", word, page, num),false);
+            string HtmlText = HttpHelper.Get(string.Format("https://www.missevan.com/sound/getsearch?s={0}&p={1}&type=3&page_size={2}&cid=48", Uri.EscapeDataString(word), page, num),false);
             // Each record runs from {"sou to view_count_formatted, so fields after that key are
             // not visible to the patterns.
             string[] mtextlist = CommonHelper.GetMiddleTextMultiple(HtmlText, "{\"sou", "view_count_formatted");
@@ -41,10 +41,10 @@ namespace DAL
         public bool GetData(Music m)
         {
             string HtmlText = HttpHelper.Get(string.Format("https://www.missevan.com/sound/getsound?soundid={0}", m.Id),false);
-            // The front_cover value from search is used directly as the cover URL, so no backslash
-            // unescaping is applied.
-            m.PicUrl = m.PicId;
-            m.Url = CommonHelper.Extract("soundurl\":\"(.*?)\",", HtmlText);
+            // The front_cover value from search is the cover URL; the JSON escapes its slashes, so
+            // backslashes are stripped from it and from the sound URL.
+            m.PicUrl = m.PicId?.Replace("\\", "");
+            m.Url = CommonHelper.Extract("soundurl\":\"(.*?)\",", HtmlText).Replace("\\", "");
             return HttpHelper.CheckUri(m.Url);
         }
 

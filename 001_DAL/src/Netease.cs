@@ -20,9 +20,9 @@ namespace DAL
         public List<Music> Search(string word, int page, int num)
         {
             List<Music> l = new List<Music>();
-            // The word is inserted unescaped. page and num are passed through as the service's
+            // The word is escaped for the query. page and num are passed through as the service's
             // pages and count values.
-            string url =          string.Format("https://music-search.example/api.php?callback=jQuery11130182920795747622_1585018563804&types=search&count={0}&source=netease&pages={1}&name={2}",num,page,word);
+            string url =          string.Format("https://music-search.example/api.php?callback=jQuery11130182920795747622_1585018563804&types=search&count={0}&source=netease&pages={1}&name={2}",num,page,Uri.EscapeDataString(word));
             string html = Helper.HttpHelper.Get(url);
             #region 正则表达式
 

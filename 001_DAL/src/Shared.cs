@@ -15,10 +15,10 @@ namespace DAL
         public List<Music> Search(string word, int page , int num)
         {
             List<Music> l = new List<Music>();
-            // This pages with nested TOP. Take the first page*num rows by Id, keep the last num of
-            // them, then restore ascending order. For example, page 3 with num 10 takes rows 1–30
-            // and keeps 21–30. On the last partial page this repeats earlier rows, because TOP num
-            // still takes num rows.
+            // This pages with nested TOP. Take the first page*num rows by Id, leave out the first
+            // (page-1)*num of them, keep the last num, then restore ascending order. For example,
+            // page 3 with num 10 takes rows 1–30 and keeps 21–30; a last partial page keeps only
+            // its own rows, and a page past the end is empty.
             string sql =
             @"select Id,Name,Artist,Album,Source='Shared' 
                         from (select top (@num) Id,Name,Artist,Album,Source='Shared' 
@@ -27,6 +27,7 @@ namespace DAL
                         where Name like @word or Artist like @word 
                         order by Id asc )
                         as temp_sum_student 
+                        where Id not in (select top ((@page - 1) * @num) Id from Shared where Name like @word or Artist like @word order by Id asc)
                         order by Id desc ) temp_order
                         order by Id asc";
             // The word is wrapped in % for a contains match. Any % or _ inside it acts as a

@@ -10,7 +10,7 @@ namespace DAL
         {
             List<Music> l = new List<Music>();
             // num is ignored because the site decides the page size.
-            string url = string.Format("https://so.itingwa.com/?c=index&k={0}&t=1&p={1}", word, page);
+            string url = string.Format("https://so.itingwa.com/?c=index&k={0}&t=1&p={1}", System.Uri.EscapeDataString(word), page);
             string html = Helper.HttpHelper.Get(url);
             string[] contents = Helper.CommonHelper.GetMiddleTextMultiple(html , "<td><a href=\"h", "height=\"20\" />");
             foreach (var item in contents)

@@ -11,7 +11,7 @@ namespace DAL
         {
             List<Music> l = new List<Music>();
             // Page goes before word in this path, and num is ignored.
-            string url = string.Format("https://www.uiu.cc/search/index/p/{0}/s/{1}", page, word);
+            string url = string.Format("https://www.uiu.cc/search/index/p/{0}/s/{1}", page, Uri.EscapeDataString(word));
             string html = Helper.HttpHelper.Get(url);
             string[] ss = Helper.CommonHelper.GetMiddleTextMultiple(html, "<td>《<a title=", "</span> 试听");
             foreach (var item in ss)

@@ -10,7 +10,7 @@ namespace DAL
         public List<Music> Search(string word, int page,int num)
         {
             List<Music> l = new List<Music>();
-            string url = String.Format("https://music-search.example/api.php?callback=jQuery11130182920795747622_1585018563804&types=search&count={0}&source=xiami&pages={1}&name={2}",num,page,word);
+            string url = String.Format("https://music-search.example/api.php?callback=jQuery11130182920795747622_1585018563804&types=search&count={0}&source=xiami&pages={1}&name={2}",num,page,Uri.EscapeDataString(word));
             string html = Helper.HttpHelper.Get(url);
             string[] songs = Helper.CommonHelper.GetMiddleTextMultiple(html, "{\"", "}");
             foreach (var item in songs)

@@ -11,7 +11,7 @@ namespace DAL
         {
             List<Music> l = new List<Music>();
             // num is ignored, and the page number is part of the ".html" name.
-            string url =  string.Format("http://www.ydj8.com/?search={0}&p={1}.html",word , page);
+            string url =  string.Format("http://www.ydj8.com/?search={0}&p={1}.html",Uri.EscapeDataString(word) , page);
             string html = Helper.HttpHelper.Get(url);
             string[] a = Helper.CommonHelper.GetMiddleTextMultiple(html, "<span class=\"aleft\">", "<span class=\"time\">");
             foreach (var item in a)

@@ -9,7 +9,7 @@ namespace DAL
         public List<Music> Search(string word,int page,int num)
         {
             List<Music> l = new List<Music>();
-            string r = HttpHelper.Get(string.Format("http://www.yymp3.com/search/?page={0}&key={1}&tp=1",page,word));
+            string r = HttpHelper.Get(string.Format("http://www.yymp3.com/search/?page={0}&key={1}&tp=1",page,Uri.EscapeDataString(word)));
             string[] lines = CommonHelper.GetMiddleTextMultiple(r, "<input type=checkbox", "target=_blank>歌词</a></div></li>");
             foreach(string line in lines)
             {

@@ -10,7 +10,7 @@ namespace DAL
         public List<Music> Search(string word, int page, int num)
         {
             List<Music> l = new List<Music>();
-            string url = string.Format("http://www.yinyueke.net/?keyword={0}&page={1}",word,page);
+            string url = string.Format("http://www.yinyueke.net/?keyword={0}&page={1}",Uri.EscapeDataString(word),page);
             string html = Helper.HttpHelper.Get(url);
             string[] ss = Helper.CommonHelper.GetMiddleTextMultiple(html , "手机浏览器扫描下载" , "</a></span></div>");
             foreach (var item in ss)
@@ -19,11 +19,11 @@ namespace DAL
                 // Id is the full song page URL, with "html" re-appended because the end marker
                 // drops it. GetData fetches it directly.
                 m.Id = Helper.CommonHelper.GetMiddleText(item, "<div class=\"thumb_t\"><a href=\"", "html") + "html";
-                // The title must be "artist - name". Without a "-", an[1] throws and the whole
-                // search fails.
+                // The title reads "artist - name". A title without a "-" is taken whole as the
+                // name, with no artist.
                 string[] an = Helper.CommonHelper.GetMiddleText(item, "html\">", "</a></div>").Split('-');
-                m.Artist = an[0].Trim();
-                m.Name = an[1].Trim();
+                m.Artist = an.Length > 1 ? an[0].Trim() : "";
+                m.Name = an[an.Length > 1 ? 1 : 0].Trim();
                 m.PicId = Helper.CommonHelper.GetMiddleText(item, "<img src=\"", "\"  /></a>");
                 m.Source = "Yinyueke";
                 l.Add(m);

@@ -12,7 +12,7 @@ namespace DAL
         public List<Music> Search(string word,int page,int num)
         {
             List<Music> l = new List<Music>();
-            string html = Helper.HttpHelper.Get(string.Format("http://mp3.flash127.com/sou/{0}/{1}.html",word,page,num));
+            string html = Helper.HttpHelper.Get(string.Format("http://mp3.flash127.com/sou/{0}/{1}.html",Uri.EscapeDataString(word),page,num));
             string[] lines = Helper.CommonHelper.GetMiddleTextMultiple(html, "type=\"checkbox", "class=\"m_z\" target=\"play\">");
             foreach (string line in lines)
             {

@@ -11,7 +11,7 @@ namespace DAL
             List<Music> l = new List<Music>();
             // This endpoint returns JSON, but it is cut with text markers rather than parsed, so
             // each field depends on the key order that follows it.
-            string r = HttpHelper.Get(string.Format("https://so.1ting.com/song/json?q={0}&page={1}&size={2}", word, page, num));
+            string r = HttpHelper.Get(string.Format("https://so.1ting.com/song/json?q={0}&page={1}&size={2}", Uri.EscapeDataString(word), page, num));
             // Each record is taken between an opening {"s and a closing "}.
             string[] lines = CommonHelper.GetMiddleTextMultiple(r, "{\"s", "\"}");
             foreach(string line in lines)

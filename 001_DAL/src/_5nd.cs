@@ -21,7 +21,7 @@ namespace DAL
         {
             List<Music> l = new List<Music>();
             // Only word and page go into the URL; num is ignored.
-            string r = Helper.HttpHelper.Get(string.Format("http://so.5nd.com/s_{0}_{1}", word,page),Encoding.Default);
+            string r = Helper.HttpHelper.Get(string.Format("http://so.5nd.com/s_{0}_{1}", Uri.EscapeDataString(word),page),Encoding.Default);
             string[] lines = Helper.CommonHelper.GetMiddleTextMultiple(r, "<i><input", "加入到我的歌单"); ;
             foreach(string line in lines)
             {

@@ -10,7 +10,7 @@ namespace DAL
             List<Music> l = new List<Music>();
             // Only the keyword is sent, so every call returns the same first page whatever page
             // and num are.
-            string r = Helper.HttpHelper.Get(string.Format("http://baidu.9ku.com/song/?key={0}",word));
+            string r = Helper.HttpHelper.Get(string.Format("http://baidu.9ku.com/song/?key={0}",Uri.EscapeDataString(word)));
             string[] lines = Helper.CommonHelper.GetMiddleTextMultiple(r, "<li><input  style=\"display:none", "</a></li>"); ;
             foreach (string line in lines)
             {

@@ -71,11 +71,11 @@ namespace Stubs.Web
                     if (seg[1] == "getsearch")
                     {
                         return Text("{\"success\":true,\"info\":{\"Datas\":[" + string.Join(",", Catalog.Page(c.Find(q["s"]), Int(page, 1), Int(q["page_size"], 30)).Select(x => string.Format(
-                            "{{\"soundstr\":\"{0}\",\"username\":\"{1}\",\"id\":\"{2}\",\"front_cover\":\"https://www.missevan.com/cover/{2}.jpg\",\"video\":false,\"view_count\":1,\"view_count_formatted\":\"1\"}}",
-                            x.Name, x.Artist, x.Id))) + "]}}");
+                            "{{\"soundstr\":\"{0}\",\"username\":\"{1}\",\"id\":\"{2}\",\"front_cover\":\"{3}\",\"video\":false,\"view_count\":1,\"view_count_formatted\":\"1\"}}",
+                            x.Name, x.Artist, x.Id, Js("https://www.missevan.com/cover/" + x.Id + ".jpg")))) + "]}}");
                     }
                     s = c.Song(q["soundid"]);
-                    return Text(s == null ? "{\"success\":false,\"info\":\"声音不存在\"}" : "{\"success\":true,\"info\":{\"sound\":{\"id\":" + s.Id + ",\"soundurl\":\"https://www.missevan.com/media/" + s.Id + ".mp3\",\"soundstr\":\"" + s.Name + "\"}}}");
+                    return Text(s == null ? "{\"success\":false,\"info\":\"声音不存在\"}" : "{\"success\":true,\"info\":{\"sound\":{\"id\":" + s.Id + ",\"soundurl\":\"" + Js("https://www.missevan.com/media/" + s.Id + ".mp3") + "\",\"soundstr\":\"" + s.Name + "\"}}}");
                 case "baidu.9ku.com/song":
                     return Rows(c, q["key"], "1", int.MaxValue, x => "<li><input  style=\"display:none\" type=\"checkbox\" value=\"" + x.Id + "@\" name=\"chk\" /><a class=\"songName\" href=\"http://www.9ku.com/play/" + x.Id + ".htm\">"
                         + x.Name + "</a><a href=\"http://www.9ku.com/geshou/1.htm\" class=\"singerName\" target=\"_blank\"> " + x.Artist + " </a><a href=\"http://www.9ku.com/mv/" + x.Id + ".htm\" class=\"mv\">MV</a></li>\n");
@@ -110,7 +110,7 @@ namespace Stubs.Web
                     return Page(s, () => "<script>var song = \"" + s.Name + "|" + s.Artist + "|new/2020/" + s.Id + ".wma|\";</script>");
                 case "www.yinyueke.net":
                     return Rows(c, q["keyword"], page, Size, x => "<div class=\"item\"><span class=\"qr\">手机浏览器扫描下载</span><div class=\"thumb_t\"><a href=\"http://www.yinyueke.net/song/" + x.Id + ".html\">"
-                        + x.Artist + " - " + x.Name + "</a></div><div class=\"thumb\"><a href=\"#play\"><img src=\"http://www.yinyueke.net/cover/" + x.Id + ".jpg\"  /></a></div><span class=\"dl\"><a href=\"#\">下载</a></span></div>\n");
+                        + (x.Artist == "" ? "" : x.Artist + " - ") + x.Name + "</a></div><div class=\"thumb\"><a href=\"#play\"><img src=\"http://www.yinyueke.net/cover/" + x.Id + ".jpg\"  /></a></div><span class=\"dl\"><a href=\"#\">下载</a></span></div>\n");
                 case "www.yinyueke.net/song":
                     return Page(s, () => "<img src=\"http://qr.liantu.com/api.php?text=http://www.yinyueke.net/media/" + s.Id + ".mp3?attname=" + s.Id + ".mp3\" />");
             }
