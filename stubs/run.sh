@@ -19,7 +19,7 @@ dotnet "$here/Web/$bin/Web.dll" "$web_port" "$STUB_WEB_DATA" "$work/ca.pem" >"$w
 web=$!
 pids="$web"
 if [ -f "$here/SqlServer/$bin/SqlServer.dll" ]; then
-  dotnet "$here/SqlServer/$bin/SqlServer.dll" "$sql_port" "$root/001_DAL/schema.sql" "$here/data/shared.sql" ${STUB_SQL_FILES:-} >"$work/sql.log" 2>&1 &
+  dotnet "$here/SqlServer/$bin/SqlServer.dll" "$sql_port" "$root/DAL/schema.sql" "$here/data/shared.sql" ${STUB_SQL_FILES:-} >"$work/sql.log" 2>&1 &
   pids="$pids $!"
 fi
 stop() { kill $pids 2>/dev/null; wait $pids 2>/dev/null; }
