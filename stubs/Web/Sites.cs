@@ -49,7 +49,7 @@ namespace Stubs.Web
                 case "m.kuwo.cn":
                     return KuwoLyric(q, c);
             }
-            return Route2(u, q, c);
+            return RouteWesing(u, q, c);
         }
 
         public static Reply Text(string s)

@@ -1,4 +1,4 @@
-// Stand-in handlers for the 全民K歌 hosts and the scraped sites.
+// Stand-in handlers for the 全民K歌 hosts; any other host goes on to the scraped sites.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -9,7 +9,7 @@ namespace Stubs.Web
 {
     public static partial class Sites
     {
-        private static Reply Route2(Uri u, NameValueCollection q, Catalog c)
+        private static Reply RouteWesing(Uri u, NameValueCollection q, Catalog c)
         {
             string path = u.AbsolutePath;
             switch (u.Host)
