@@ -29,8 +29,6 @@ namespace DAL
                 music.Album = CommonHelper.GetMiddleText(mtext, "album\":\"", "\",\"url_id");
                 music.PicId = CommonHelper.GetMiddleText(mtext, "pic_id\":\"", "\",\"lyric_id");
                 music.Source = "Baidu";
-                // The return value is discarded, so this call has no effect on the list.
-                music.ToString();
                 musiclist.Add(music);
             }
             return musiclist;

@@ -32,7 +32,6 @@ namespace DAL
                 // The image URL is stored in PicId and copied straight to PicUrl in GetData.
                 music.PicId = CommonHelper.GetMiddleText(mtext, "img_url\":\"", "\",\"img_murl");
                 music.Source = "Beiwa";
-                music.ToString();
                 musiclist.Add(music);
             }
             return musiclist;

@@ -28,7 +28,6 @@ namespace DAL
                 music.Artist =CommonHelper.Extract("target=\"u\">(.*?)</a></p>", mtext);
                 music.PicId = CommonHelper.Extract("", mtext);
                 music.Source = "DJ169";
-                music.ToString();
                 musiclist.Add(music);
             }
             return musiclist;

@@ -26,7 +26,6 @@ namespace DAL
                 // user page and reads its first img tag.
                 music.PicId =CommonHelper.GetMiddleText(mtext, "<a href=\"https://www.itingwa.com/u/", "\" >");
                 music.Source = "Htqyy";
-                music.ToString();
                 musiclist.Add(music);
             }
             return musiclist;

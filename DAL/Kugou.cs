@@ -25,7 +25,6 @@ namespace DAL
                 music.Album = CommonHelper.GetMiddleText(mtext, "album\":\"", "\",\"url_id");
                 music.PicId = CommonHelper.GetMiddleText(mtext, "pic_id\":\"", "\",\"lyric_id");
                 music.Source = "Kugou";
-                music.ToString();
                 musiclist.Add(music);
             }
             return musiclist;

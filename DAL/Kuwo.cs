@@ -28,7 +28,6 @@ namespace DAL
                 music.Album = CommonHelper.GetMiddleText(mtext, "ALBUM':'", "','ALBUMID");
                 music.Artist = CommonHelper.GetMiddleText(mtext, "ARTIST':'", "','ARTISTID");
                 music.Source = "Kuwo";
-                music.ToString();
                 musiclist.Add(music);
             }
             return musiclist;

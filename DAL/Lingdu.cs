@@ -24,7 +24,6 @@ namespace DAL
                 music.Artist = CommonHelper.Extract("target=\"singer\">(.*?)</a>", mtext);
                 music.PicId = CommonHelper.Extract("", mtext);
                 music.Source = "Lingdu";
-                music.ToString();
                 musiclist.Add(music);
             }
             return musiclist;

@@ -28,7 +28,6 @@ namespace DAL
                 music.Album = CommonHelper.GetMiddleText(mtext, "album\":\"", "\",\"pic_id");
                 music.PicId = CommonHelper.GetMiddleText(mtext, "pic_id\":\"", "\",\"url_id");
                 music.Source = "Migu";
-                music.ToString();
                 musiclist.Add(music);
             }
             return musiclist;

@@ -28,7 +28,6 @@ namespace DAL
                 music.Artist =CommonHelper.Extract("username\":\"(.*?)\",\"id", mtext);
                 music.PicId = CommonHelper.Extract("front_cover\":\"(.*?)\",\"video",mtext);
                 music.Source = "Missevan";
-                music.ToString();
                 musiclist.Add(music);
             }
             return musiclist;

@@ -14,7 +14,6 @@ namespace DAL
         /// <param name="word">关键词</param>
         public List<Music> Search(string word, int page , int num)
         {
-            List<Music> l = new List<Music>();
             // This pages with nested TOP. Take the first page*num rows by Id, leave out the first
             // (page-1)*num of them, keep the last num, then restore ascending order. For example,
             // page 3 with num 10 takes rows 1–30 and keeps 21–30; a last partial page keeps only
@@ -33,19 +32,16 @@ namespace DAL
             // The word is wrapped in % for a contains match. Any % or _ inside it acts as a
             // wildcard too.
             DataTable t = Helper.DBUtil.SqlHelper.Quary(sql, new SqlParameter("@num", num), new SqlParameter("@page", page), new SqlParameter("@word", "%" + word + "%"));
-            l = Music.TableToModel(t);
-            return l;
+            return Music.TableToModel(t);
         }
 
         public List<Music> SearchCollection(string id)
         {
-            List<Music> l = new List<Music>();
             // The playlist id is matched against the Group column, so a "playlist" here is a group
             // of shared songs.
             string sql = "select Id,Name,Artist,Album,Source='Shared' from Shared where [Group]=@id";
             DataTable t = Helper.DBUtil.SqlHelper.Quary(sql, new SqlParameter("@id", id));
-            l = Music.TableToModel(t);
-            return l;
+            return Music.TableToModel(t);
         }
 
         /// <summary>

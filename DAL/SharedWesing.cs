@@ -18,7 +18,6 @@ namespace DAL
         /// <param name="word">关键词</param>
         public List<Music> Search(string word, int page, int num)
         {
-            List<Music> l = new List<Music>();
             // ShareId is exposed as Id so that Wesing.GetData can look it up. Album is fixed text,
             // and paging arguments are ignored, so all matches are returned.
             string sql = @"select ShareId as Id,Title as Name,Singer as Artist,Album='全民k歌',Source='SharedWesing' 
@@ -26,19 +25,16 @@ from Wesing
                         where Title like @word or Singer like @word 
                         order by Id asc";
             DataTable t = Helper.DBUtil.SqlHelper.Quary(sql, new SqlParameter("@word", "%" + word + "%"));
-            l = Music.TableToModel(t);
-            return l;
+            return Music.TableToModel(t);
         }
 
         public List<Music> SearchCollection(string id)
         {
-            List<Music> l = new List<Music>();
             // This queries the Shared table, not Wesing, and tags rows as Shared. Playlist results
             // therefore belong to the Shared source.
             string sql = "select Id,Name,Artist,Album,Source='Shared' from Shared where [Group]=@id";
             DataTable t = Helper.DBUtil.SqlHelper.Quary(sql, new SqlParameter("@id", id));
-            l = Music.TableToModel(t);
-            return l;
+            return Music.TableToModel(t);
         }
         /// <summary>
         /// 获取歌曲文件

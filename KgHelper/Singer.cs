@@ -231,9 +231,7 @@ namespace KgHelper
                 // entries in the same order.
                 for (int i = 0; i < shareid.Length; i++)
                 {
-                    Song cache = new Song(shareid[i], Name, songName[i]);
-
-                    SongList.Add(cache);
+                    SongList.Add(new Song(shareid[i], Name, songName[i]));
                 }
 
                 Console.WriteLine("共有{0}首作品", SongList.Count);

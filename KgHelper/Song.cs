@@ -212,19 +212,17 @@ namespace KgHelper
         /// <returns></returns>
         public static Song Parse(String s)
         {
-            String UID = s;
-
             //如果传入URL则过滤出Shareid
             if (s.Contains("play?s="))
             {
                 // The offset 7 is the length of "play?s=". Exactly 16 characters are taken after
                 // it, so a shorter remainder throws.
-                return new Song(UID.Substring(s.IndexOf("play?s=") + 7, 16));
+                return new Song(s.Substring(s.IndexOf("play?s=") + 7, 16));
             }
 
-            if (UID.Contains(":"))//含有冒号
+            if (s.Contains(":"))//含有冒号
             {
-                String[] inf = UID.Split(':');
+                String[] inf = s.Split(':');
 
                 // Two parts are read as shareid:singer. Three or more are read as
                 // shareid:singer:title, with extra parts ignored, so a title containing ':' is
@@ -239,7 +237,7 @@ namespace KgHelper
                 }
             }
             else
-                return new Song(UID);
+                return new Song(s);
         }
 
         /// <summary>
